@@ -1,0 +1,35 @@
+using System;
+
+namespace CommonUtil;
+
+public static class TimeUtil
+{
+    /// <summary>
+    /// A public mutable field; reassigning it shifts every conversion.
+    /// </summary>
+    public static DateTime Epoch = new(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+
+    public static long GetTimeStamp()
+    {
+        // Milliseconds since the Unix epoch in UTC.
+        return Convert.ToInt64((DateTime.UtcNow - Epoch).TotalMilliseconds);
+    }
+
+    public static long GetTimeStamp(DateTime dateTime)
+    {
+        // Unspecified-kind values are treated as local time when converted to UTC.
+        return Convert.ToInt64((TimeZoneInfo.ConvertTimeToUtc(dateTime) - Epoch).TotalMilliseconds);
+    }
+
+    /// <summary>
+    /// Treats the stamp as seconds: seconds × 1000 × 10 gives 100-ns ticks. The result is in local
+    /// time, so 86400 gives midnight, 2 January 1970, UTC shown in local time.
+    /// </summary>
+    public static DateTime GetDateTime(long timeStamp)
+    {
+        var startTime = TimeZoneInfo.ConvertTime(Epoch, TimeZoneInfo.Local); 
+        long timeTricks = timeStamp * 1000L * 10L; 
+        var toNow = new TimeSpan(timeTricks); 
+        return startTime.Add(toNow); 
+    }
+}
