@@ -62,7 +62,7 @@ public static class StringUtil
     
     /// <summary>
     /// Uppercase, two digits per byte. A delimiter goes only between bytes, so {1, 171} with " "
-    /// gives "01 AB". A blank delimiter is ignored.
+    /// gives "01 AB". A null or empty delimiter is ignored.
     /// </summary>
     public static string ByteArrayToHexString(byte[] bytes,string delimiter=null)
     {
@@ -76,7 +76,7 @@ public static class StringUtil
         for (var i = 0; i < bytes.Length; i++)
         {
             hex.Append(bytes[i].ToString("X2"));
-            if (!string.IsNullOrWhiteSpace(delimiter) && i < bytes.Length - 1)
+            if (!string.IsNullOrEmpty(delimiter) && i < bytes.Length - 1)
             {
                 hex.Append(delimiter);
             }
