@@ -15,9 +15,7 @@ namespace CommonUtil
         {
             if (Avalonia.Application.Current?.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop && desktop.MainWindow != null)
             {
-                // If the window has no clipboard this returns a null Task, not a completed one, so
-                // awaiting it throws.
-                return desktop.MainWindow.Clipboard?.SetTextAsync(text);
+                return desktop.MainWindow.Clipboard?.SetTextAsync(text) ?? Task.CompletedTask;
             }
             return Task.CompletedTask;
         }
@@ -26,7 +24,7 @@ namespace CommonUtil
         {
             if (Avalonia.Application.Current?.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop && desktop.MainWindow != null)
             {
-                return desktop.MainWindow.Clipboard?.GetTextAsync();
+                return desktop.MainWindow.Clipboard?.GetTextAsync() ?? Task.FromResult("");
             }
             // With no main window the result is an empty string, so callers cannot tell an empty
             // clipboard from an unavailable one.

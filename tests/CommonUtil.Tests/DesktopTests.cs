@@ -26,9 +26,13 @@ public class DesktopTests
     [AvaloniaFact]
     public async Task ClipboardRoundTripsText()
     {
-        TestApp.ShowMainWindow();
+        var window = TestApp.ShowMainWindow();
         await ClipboardUtil.SetText("hello");
         Assert.Equal("hello", await ClipboardUtil.GetText());
+
+        window.Close();
+        await ClipboardUtil.SetText("closed");
+        Assert.Equal("", await ClipboardUtil.GetText());
 
         ((ClassicDesktopStyleApplicationLifetime)Avalonia.Application.Current.ApplicationLifetime).MainWindow = null;
         Assert.Equal("", await ClipboardUtil.GetText());
