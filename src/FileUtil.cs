@@ -328,11 +328,12 @@ public static class FileUtil
 
     /// <summary>
     /// "UTF-8" maps to UTF-8 without a byte order mark. Other names go to Encoding.GetEncoding,
-    /// which throws for names it does not know. A null name throws at the key lookup before the
-    /// whitespace check is reached.
+    /// which throws for names it does not know. A null or blank name also gives UTF-8 without a byte
+    /// order mark.
     /// </summary>
     public static Encoding GetEncoding(string encoding)
     {
+        encoding ??= "";
         if (!Encodings.ContainsKey(encoding))
         {
             Encodings.Add(encoding,

@@ -16,6 +16,8 @@ public class FileTests
         Assert.Empty(FileUtil.GetEncoding("UTF-8").GetPreamble());
         Assert.Equal(Encoding.UTF8.WebName, FileUtil.GetEncoding("").WebName);
         Assert.Empty(FileUtil.GetEncoding("").GetPreamble());
+        Assert.Equal(Encoding.UTF8.WebName, FileUtil.GetEncoding(null).WebName);
+        Assert.Empty(FileUtil.GetEncoding(null).GetPreamble());
         Assert.Equal(Encoding.Unicode, FileUtil.GetEncoding("utf-16"));
         Assert.ThrowsAny<ArgumentException>(() => FileUtil.GetEncoding("no-such-encoding"));
     }
