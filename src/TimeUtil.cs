@@ -22,8 +22,9 @@ public static class TimeUtil
     }
 
     /// <summary>
-    /// Treats the stamp as seconds: seconds × 1000 × 10 gives 100-ns ticks. The result is in local
-    /// time, so 86400 gives midnight, 2 January 1970, UTC shown in local time.
+    /// Treats the stamp as milliseconds, the unit GetTimeStamp returns: milliseconds × 1000 × 10
+    /// gives 100-ns ticks. The result is in local time, so 86400000 gives midnight, 2 January 1970,
+    /// UTC shown in local time.
     /// </summary>
     public static DateTime GetDateTime(long timeStamp)
     {
