@@ -28,9 +28,9 @@ public static class TimeUtil
     /// </summary>
     public static DateTime GetDateTime(long timeStamp)
     {
-        var startTime = TimeZoneInfo.ConvertTime(Epoch, TimeZoneInfo.Local); 
+        var startTime = Epoch; 
         long timeTricks = timeStamp * 1000L * 10L; 
         var toNow = new TimeSpan(timeTricks); 
-        return startTime.Add(toNow); 
+        return TimeZoneInfo.ConvertTime(startTime.Add(toNow), TimeZoneInfo.Local); 
     }
 }

@@ -33,5 +33,19 @@ public class ConversionTests
 
         Assert.Equal(1000000000000L, TimeUtil.GetTimeStamp(instant));
         Assert.Equal(instant, TimeUtil.GetDateTime(1000000000000L).ToUniversalTime());
+
+        // A summer date in a zone whose offset then differs from its offset at the epoch.
+        string zone = Environment.GetEnvironmentVariable("TZ");
+        try
+        {
+            Environment.SetEnvironmentVariable("TZ", "Europe/Berlin");
+            TimeZoneInfo.ClearCachedData();
+            Assert.Equal(instant, TimeUtil.GetDateTime(1000000000000L).ToUniversalTime());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+        }
     }
 }
