@@ -390,7 +390,7 @@ public static class FileUtil
 
         if (psi != null)
         {
-            Process.Start(psi);
+            Process.Start(psi)?.Dispose();
         }
     }
 }

@@ -48,12 +48,12 @@ namespace CommonUtil
                 else if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
                 {
                    
-                    Process.Start("xdg-open", url);
+                    Process.Start("xdg-open", url)?.Dispose();
                 }
                 else if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
                 {
                    
-                    Process.Start("open", url);
+                    Process.Start("open", url)?.Dispose();
                 }
             }
             catch (Exception)
