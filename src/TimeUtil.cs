@@ -22,15 +22,14 @@ public static class TimeUtil
     }
 
     /// <summary>
-    /// Treats the stamp as milliseconds, the unit GetTimeStamp returns: milliseconds × 1000 × 10
-    /// gives 100-ns ticks. The result is in local time, so 86400000 gives midnight, 2 January 1970,
-    /// UTC shown in local time.
+    /// Treats the stamp as milliseconds, the unit GetTimeStamp returns, and turns it into 100-ns
+    /// ticks. The result is in local time, so 86400000 gives midnight, 2 January 1970, UTC shown in
+    /// local time.
     /// </summary>
     public static DateTime GetDateTime(long timeStamp)
     {
-        var startTime = Epoch; 
-        long timeTricks = timeStamp * 1000L * 10L; 
-        var toNow = new TimeSpan(timeTricks); 
-        return TimeZoneInfo.ConvertTime(startTime.Add(toNow), TimeZoneInfo.Local); 
+        long ticks = timeStamp * TimeSpan.TicksPerMillisecond;
+        var toNow = new TimeSpan(ticks);
+        return TimeZoneInfo.ConvertTime(Epoch.Add(toNow), TimeZoneInfo.Local);
     }
 }
