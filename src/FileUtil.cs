@@ -28,7 +28,6 @@ public static class FileUtil
             var window = lifetime.MainWindow;
             if (window != null)
             {
-                var topLevel = window;
                 var options = new FilePickerSaveOptions
                 {
                     DefaultExtension = extension,
@@ -42,7 +41,7 @@ public static class FileUtil
                         }
                     ]
                 };
-                var file = await topLevel.StorageProvider.SaveFilePickerAsync(options);
+                var file = await window.StorageProvider.SaveFilePickerAsync(options);
                 if (file is not null)
                 {
                     // The stream is disposed when the method returns, so the data is flushed
@@ -68,7 +67,6 @@ public static class FileUtil
             var window = lifetime.MainWindow;
             if (window != null)
             {
-                var topLevel = window;
                 var options = new FilePickerSaveOptions
                 {
                     DefaultExtension = extension,
@@ -82,7 +80,7 @@ public static class FileUtil
                         }
                     ]
                 };
-                var file = await topLevel.StorageProvider.SaveFilePickerAsync(options);
+                var file = await window.StorageProvider.SaveFilePickerAsync(options);
                 if (file is not null)
                 {
                     await using var stream = await file.OpenWriteAsync();
@@ -107,7 +105,6 @@ public static class FileUtil
             var window = lifetime.MainWindow;
             if (window != null)
             {
-                var topLevel = window;
                 var options = new FilePickerSaveOptions
                 {
                     DefaultExtension = extensions[0],
@@ -124,7 +121,7 @@ public static class FileUtil
                 }
 
                 options.FileTypeChoices = fileTypeChoices;
-                var file = await topLevel.StorageProvider.SaveFilePickerAsync(options);
+                var file = await window.StorageProvider.SaveFilePickerAsync(options);
                 if (file is not null)
                 {
                     return await file.OpenWriteAsync(); 
@@ -193,7 +190,6 @@ public static class FileUtil
            var window=lifetime.MainWindow;
            if(window!=null)
            {
-               var topLevel = window;
                var options = new FilePickerSaveOptions
                {
                    DefaultExtension = extension,
@@ -206,7 +202,7 @@ public static class FileUtil
                        }
                    ]
                };
-               var file = await topLevel.StorageProvider.SaveFilePickerAsync(options);
+               var file = await window.StorageProvider.SaveFilePickerAsync(options);
                if (file is not null)
                {
                    await using var stream = await file.OpenWriteAsync();
@@ -229,7 +225,6 @@ public static class FileUtil
             var window = lifetime.MainWindow;
             if (window != null)
             {
-                var topLevel = window;
                 var options = new FilePickerOpenOptions { Title = "Open File", AllowMultiple = false };
                 var fileTypeChoices = new List<FilePickerFileType>();
                 foreach (var item in extensions)
@@ -241,7 +236,7 @@ public static class FileUtil
                 }
 
                 options.FileTypeFilter = fileTypeChoices;
-                var files = await topLevel.StorageProvider.OpenFilePickerAsync(options);
+                var files = await window.StorageProvider.OpenFilePickerAsync(options);
                 if (files.Count >= 1)
                 {
                     await using var stream = await files[0].OpenReadAsync();
@@ -274,7 +269,6 @@ public static class FileUtil
             var window = lifetime.MainWindow;
             if (window != null)
             {
-                var topLevel = window;
                 var options = new FilePickerOpenOptions { Title = "Open File", AllowMultiple = false };
                 var fileTypeChoices = new List<FilePickerFileType>();
                 foreach (var item in extensions)
@@ -286,7 +280,7 @@ public static class FileUtil
                 }
 
                 options.FileTypeFilter = fileTypeChoices;
-                var files = await topLevel.StorageProvider.OpenFilePickerAsync(options);
+                var files = await window.StorageProvider.OpenFilePickerAsync(options);
                 if (files.Count >= 1)
                 {
                     return files[0].Path.LocalPath;
@@ -308,12 +302,11 @@ public static class FileUtil
             var window = lifetime.MainWindow;
             if (window != null)
             {
-                var topLevel = window;
                 var options = new FolderPickerOpenOptions { Title = "Select a Folder", AllowMultiple = false };
-                var files = await topLevel.StorageProvider.OpenFolderPickerAsync(options);
-                if (files.Count >= 1)
+                var folders = await window.StorageProvider.OpenFolderPickerAsync(options);
+                if (folders.Count >= 1)
                 {
-                    return files[0].Path.LocalPath;
+                    return folders[0].Path.LocalPath;
                 }
             }
         }
